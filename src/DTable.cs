@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using HP;
 
 namespace SynoVio.Table
 {
