@@ -163,7 +163,9 @@ namespace SynoVio.Table
         }
         public override IEnumerator ReLoadAsync(MonoBehaviour behaviour, AssetBundle bundle, string fileName)
         {
-            yield break;
+            DTableFile file = ScriptableObject.CreateInstance<DTableFile>();
+            yield return behaviour.StartCoroutine(file.LoadXmlAsync(bundle, fileName));
+            ReLoadFile(file, fileName);
         }
         /// <summary>
         /// Unlike Load, a duplicate index refreshes the existing record in place, so references
@@ -177,6 +179,13 @@ namespace SynoVio.Table
                 Debug.LogError("DContainerBase Load xml file error!!");
                 return false;
             }
+            return ReLoadFile(file, fileName);
+        }
+        /// <summary>
+        /// Merges a loaded file into the records for ReLoad and ReLoadAsync.
+        /// </summary>
+        private bool ReLoadFile(DTableFile file, string fileName)
+        {
             DTable table = file.DataTable;
             System.Xml.XmlNode node = file.DataNode;
             if (table == null || node == null)

@@ -110,21 +110,39 @@ namespace SynoVio.Table.Tests
             Assert.Equal( "items" , Assert.Single( recs.GetLoadFiles() )._sourceFileName );
         }
 
-        [Fact]
-        public void ReLoadRefreshesRecordsInPlace()
+        /// <summary>
+        /// Loads a record, has reload merge a changed table given as text, and checks the merge.
+        /// </summary>
+        static void AssertReloadMerges( string name , Action<Recs, string> reload )
         {
-            Recs recs = new Recs( Table( "reload" , Doc( Row( 1 , "old" ) ) ) );
-            Assert.True( recs.Load( "reload" ) );
+            Recs recs = new Recs( Table( name , Doc( Row( 1 , "old" ) ) ) );
+            Assert.True( recs.Load( name ) );
             Rec old = (Rec)recs.Find( 1 );
 
-            Table( "reload" , Doc( Row( 1 , "new" , "9" ) + Row( 2 , "added" ) , "u2" ) );
-            Assert.True( recs.ReLoad( "reload" ) );
+            reload( recs , Doc( Row( 1 , "new" , "9" ) + Row( 2 , "added" ) , "u2" ) );
 
             Assert.Same( old , recs.Find( 1 ) );
             Assert.Equal( "new" , old.Name );
             Assert.Equal( 9f , old.Val );
             Assert.Equal( "added" , ((Rec)recs.Find( 2 )).Name );
             Assert.Equal( "u2" , Assert.Single( recs.GetLoadFiles() )._lastUpdate );
+        }
+
+        [Fact]
+        public void ReLoadRefreshesRecordsInPlace()
+        {
+            AssertReloadMerges( "reload" , ( recs , xml ) => Assert.True( recs.ReLoad( Table( "reload" , xml ) ) ) );
+        }
+
+        [Fact]
+        public void ReLoadAsyncRefreshesRecordsFromABundle()
+        {
+            AssertReloadMerges( "reload-async" , ( recs , xml ) =>
+            {
+                AssetBundle bundle = Bundle( "bundle-reload" , "reload-async" , xml );
+                MonoBehaviour behaviour = new MonoBehaviour();
+                behaviour.StartCoroutine( recs.ReLoadAsync( behaviour , bundle , "reload-async" ) );
+            } );
         }
 
         [Fact]
