@@ -36,17 +36,14 @@ namespace SynoVio.Table
         {
             return _loadFiles;
         }
-        /// <summary>
-        /// value is passed by value, so the assignment never reaches the caller; only the return
-        /// tells whether the index exists.
-        /// </summary>
-        public bool Get(int index,object value)
+        public bool Get(int index,out object value)
         {
             if (_dicItem.ContainsKey(index))
             {
                 value = _dicItem[index];
                 return true;
             }
+            value = null;
             return false;
         }
         public object Find(int index)

@@ -179,9 +179,8 @@ namespace SynoVio.Table
             }
 			if(_columTable!=null)
 			{
-                // _columTable is destroyed but not set to null, so ColumTable can still return the
-                // destroyed object.
                 UnityEngine.Object.Destroy(_columTable);
+                _columTable = null;
             }
             _dataNode = null;
             _columNode = null;

@@ -99,6 +99,19 @@ namespace SynoVio.Table.Tests
         }
 
         [Fact]
+        public void GetHandsBackTheRecordOfAnIndex()
+        {
+            Recs recs = new Recs( Table( "get" , Doc( Row( 1 , "one" ) ) ) );
+            Assert.True( recs.Load( "get" ) );
+
+            object value;
+            Assert.True( recs.Get( 1 , out value ) );
+            Assert.Same( recs.Find( 1 ) , value );
+            Assert.False( recs.Get( 2 , out value ) );
+            Assert.Null( value );
+        }
+
+        [Fact]
         public void LoadAsyncReadsATableFromABundle()
         {
             AssetBundle bundle = Bundle( "bundle-load" , "items" , Doc( Row( 5 , "five" ) ) );
@@ -166,6 +179,18 @@ namespace SynoVio.Table.Tests
             Assert.Equal( 0 , recs.Count() );
             Assert.Null( recs.Find( 1 ) );
             Assert.Empty( recs.GetLoadFiles() );
+        }
+
+        [Fact]
+        public void UnloadXmlClearsTheTables()
+        {
+            DTableFile file = ScriptableObject.CreateInstance<DTableFile>();
+            Assert.True( file.LoadXml( Table( "unloadxml" , Doc( Row( 1 , "one" ) ) ) ) );
+            Assert.NotNull( file.ColumTable );
+            file.UnloadXml();
+
+            Assert.Null( file.ColumTable );
+            Assert.Null( file.DataTable );
         }
 
         [Fact]
