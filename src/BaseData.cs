@@ -93,6 +93,10 @@ namespace SynoVio.Table
             XmlNodeList nodeList = node.ChildNodes;
             // The array is sized by arraySize, but the loop runs over the child count. The node
             // may have at most arraySize children, and slots past the last child stay null.
+            if( nodeList.Count > arraySize )
+            {
+                throw new System.InvalidOperationException();
+            }
             strDest = new string[arraySize];
             for ( int nodeIndex = 0; nodeIndex < nodeList.Count; nodeIndex++ )
             {

@@ -82,6 +82,7 @@ namespace SynoVio.Table
             if (table == null || node == null)
             {
                 Debug.LogError("no Data");
+                UnityEngine.Object.Destroy(file);
             }
             else
             {
@@ -123,6 +124,7 @@ namespace SynoVio.Table
             if (!file.LoadXml(fileName))
             {
                 Debug.LogError("DContainerBase Load xml file error!!");
+                UnityEngine.Object.Destroy(file);
                 return false;
             }
             DTable table = file.DataTable;
@@ -130,6 +132,7 @@ namespace SynoVio.Table
             if (table == null || node == null)
             {
                 Debug.LogError("no Data");
+                UnityEngine.Object.Destroy(file);
                 return false;
             }
             System.Xml.XmlNodeList lNode = node.ChildNodes;
@@ -174,6 +177,7 @@ namespace SynoVio.Table
             if (!file.LoadXml(fileName))
             {
                 Debug.LogError("DContainerBase Load xml file error!!");
+                UnityEngine.Object.Destroy(file);
                 return false;
             }
             return ReLoadFile(file, fileName);
@@ -188,6 +192,7 @@ namespace SynoVio.Table
             if (table == null || node == null)
             {
                 Debug.LogError("no Data");
+                UnityEngine.Object.Destroy(file);
                 return false;
             }
 

@@ -26,11 +26,10 @@ namespace SynoVio.Table
             dataStr.Trim();
             if( dataStr.Length > 0)
             {
-                // Parsing uses the device's current culture, so the same table text can give a
-                // different value, or fail, under a culture with other decimal or group
-                // separators. NumberStyles.Any also accepts currency symbols, exponents and
+                // Parsing uses the invariant culture, so the table's dot decimals read the same on
+                // every device. NumberStyles.Any also accepts currency symbols, exponents and
                 // parentheses.
-                fValue = float.Parse(dataStr, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.CurrentCulture);
+                fValue = float.Parse(dataStr, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture);
             }
         }
         //--------------------------------------------------
@@ -50,7 +49,7 @@ namespace SynoVio.Table
             {
                 // With NumberStyles.Any, "1e3" gives 1000 and "(5)" gives -5. Text that is not a
                 // whole number after these rules throws.
-                nValue = Int32.Parse(dataStr, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.CurrentCulture);
+                nValue = Int32.Parse(dataStr, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture);
             }
             else
             {
@@ -79,7 +78,7 @@ namespace SynoVio.Table
                 // An empty value tag stores 0 in its slot instead of throwing.
                 if( dataStr[index].Length > 0)
                 {
-                    fValue[index] = float.Parse(dataStr[index], System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.CurrentCulture);
+                    fValue[index] = float.Parse(dataStr[index], System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else
                 {
@@ -106,7 +105,7 @@ namespace SynoVio.Table
                 dataStr[index].Trim();
                 if( dataStr[index].Length > 0)
                 {
-                    nValue[index] = Int32.Parse(dataStr[index], System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.CurrentCulture);
+                    nValue[index] = Int32.Parse(dataStr[index], System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture);
                 }
                 else
                 {

@@ -37,6 +37,7 @@ namespace SynoVio.Table
 		        DDataRow row = ScriptableObject.CreateInstance<DDataRow>();
 				if(row.Init(node))
 					return row;
+				row.Release();
 		        // A node that fails to parse throws instead of returning null, so it stops the
 		        // whole load loop.
 		        throw new InvalidOperationException();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using SynoVio.Interface;
@@ -76,6 +77,14 @@ namespace SynoVio.Table.Tests
         [Fact]
         public void LoadReadsRowsAndKeepsTheFirstRecordOfAnIndex()
         {
+            // Table numbers use dot decimals, which a comma-decimal culture must not change.
+            CultureInfo.CurrentCulture = new CultureInfo( "de-DE" );
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml( "<row><arr><value0>0.5</value0></arr></row>" );
+            float[] floats;
+            ScriptableObject.CreateInstance<DTable>().Fetch( doc.DocumentElement ).GetArrayData( out floats , 1 , "arr" );
+            Assert.Equal( 0.5f , floats[0] );
+
             Recs recs = new Recs( Table( "load" , Doc( Row( 1 , "one" , "2.5" ) + Row( 2 , "two" ) + Row( 1 , "dup" ) ) ) );
             Assert.True( ContainerBase<Rec>.LoadContainer( recs ) );
 
