@@ -104,11 +104,11 @@ namespace SynoVio.Table
                         _dicItem[op.getidx()] = op;
                     }
                 }
-                var file2 = new LoadFile();
-                file2._sourceFileName = fileName;
-                file2._fileName = file.FileName;
-                file2._lastUpdate = file.LastUpdate;
-                _loadFiles.Add(file2);
+                var fi = new LoadFile();
+                fi._sourceFileName = fileName;
+                fi._fileName = file.FileName;
+                fi._lastUpdate = file.LastUpdate;
+                _loadFiles.Add(fi);
                 UnityEngine.Object.Destroy(file);
                 file = null;
             }
